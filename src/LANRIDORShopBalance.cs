@@ -185,6 +185,14 @@ public class LANRIDORShopBalance
 
 	public CharacterSkill GetCharacterSkill(string characterName, string skillName)
 	{
+		foreach(CharacterBalance character in characters)
+		{
+			if(character.name == characterName)
+			{
+				return character.skills.Find(x => x.skillName == skillName);
+			}
+		}
+
 		return null;
 	}
 

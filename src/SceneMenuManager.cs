@@ -178,6 +178,12 @@ public class SceneMenuManager : Singleton<SceneMenuManager>
         Singleton<SoundMng>.Instance.PlaySound(SoundMng.SoundType.Click);
     }
 
+    public void OpenPopupExit()
+    {
+        panelPopupExit = OpenPopup(popupExit);
+        Singleton<SoundMng>.Instance.PlaySound(SoundMng.SoundType.Click);
+    }
+
     public void OpenPopupNoMoney()
     {
         OpenPopup(popupNoMoney);

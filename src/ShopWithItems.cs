@@ -157,15 +157,15 @@ public class ShopWithItems : MonoBehaviour
   //----------------------------------------------------------------------------------------------------
   private void Select(int num)
   {
-    // Exactly one index gets Selected. Every other item shows Buyed or Blocked from its isBought
+    // Exactly one index gets selected. Every other item shows bought or notBought from its isBought
     // flag.
     for (var i = 0; i < shopItems.Count; i++)
-      shopItems[i].State = i != num ? (itemsData[i].isBought ? ShopItem.ItemState.Buyed : ShopItem.ItemState.Blocked) : ShopItem.ItemState.Selected;
+      shopItems[i].State = i != num ? (itemsData[i].isBought ? ShopItem.ItemState.bought : ShopItem.ItemState.notBought) : ShopItem.ItemState.selected;
     // onSelectItem runs before currentItem changes, so a handler still reads the previous
     // selection from currentItem.
     if (num >= 0)
     {
-      onSelectItem(num);
+      onSelectItem.Invoke(num);
       currentItem.Value = num;
     }
 
