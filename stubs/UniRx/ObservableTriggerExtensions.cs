@@ -1,5 +1,4 @@
 // Stand-in for UniRx's ObservableTriggerExtensions (Component part): UniRx's own two files name every Unity trigger type, so they are left out of the build and only the ones that src/ and the compiled UniRx files call are given here.
-using System;
 using UnityEngine;
 
 namespace UniRx.Triggers

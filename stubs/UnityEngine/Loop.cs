@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -694,13 +693,13 @@ namespace UnityEngine
         public static float fixedTime { get { return (float)Math.Max(0, Engine.fixedD); } }
         public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get { return Engine.frame; } }
-        public static float timeScale { get { return Engine.timeScale; } set { Engine.timeScale = value; } }
+        public static float timeScale { set { Engine.timeScale = value; } }
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {

@@ -157,7 +157,6 @@ namespace UnityEngine
         public Transform transform { get { return m_go != null ? m_go.m_transform : null; } }
         public T GetComponent<T>() { return m_go.GetComponent<T>(); }
         public T GetComponentInChildren<T>() { return m_go.GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return m_go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_go.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_go.GetComponentInParent<T>(); }
@@ -198,13 +197,5 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.StopRoutine(routine); }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Engine.coroutines.ToArray())
-                if (c.owner == this && c.routine == routine) Engine.StopRoutine(c);
-        }
-
-        public void StopAllCoroutines() { Engine.StopRoutines(this); }
     }
 }

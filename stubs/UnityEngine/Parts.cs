@@ -29,23 +29,17 @@ namespace UnityEngine
     public class Sprite : Object
     {
         internal Sprite() { }
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            Sprite s = new Sprite();
-            s.texture = texture;
-            s.rect = rect;
-            return s;
+            return new Sprite();
         }
     }
 
     public class Material : Object
     {
-        public Shader shader;
         public Texture mainTexture;
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
     }
 
     public sealed class AudioClip : Object
@@ -66,7 +60,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool mute;
-        public float volume = 1f;
         public bool loop;
 
         /// <summary>Stand-in only: every clip started by Play or PlayOneShot, in order.</summary>

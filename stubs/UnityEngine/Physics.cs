@@ -92,7 +92,6 @@ namespace UnityEngine
             contact.normal = normal;
             var collision = new Collision();
             collision.gameObject = other.gameObject;
-            collision.collider = other;
             collision.contacts = new ContactPoint[] { contact };
             return collision;
         }
@@ -235,7 +234,6 @@ namespace UnityEngine
                 best = t;
                 var normal = (origin + dir * t - center).normalized;
                 hitInfo.distance = t;
-                hitInfo.normal = normal;
                 hitInfo.point = center + normal * Radius(c);
                 hitInfo.collider = c;
             }

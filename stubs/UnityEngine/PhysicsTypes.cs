@@ -69,33 +69,19 @@ namespace UnityEngine
     public class Collision
     {
         public GameObject gameObject { get; set; }
-        public Collider collider { get; set; }
         public ContactPoint[] contacts { get; set; }
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
-
-        public Transform transform
-        {
-            get
-            {
-                if (collider == null) return null;
-                var body = collider.attachedRigidbody;
-                return body != null ? body.transform : collider.transform;
-            }
-        }
     }
 
     public struct LayerMask
     {
         static readonly string[] names = NewNames();
-
-        int mask;
 
         static string[] NewNames()
         {
@@ -108,29 +94,11 @@ namespace UnityEngine
             return n;
         }
 
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.mask;
-        }
-
-        public static implicit operator LayerMask(int value)
-        {
-            var m = new LayerMask();
-            m.mask = value;
-            return m;
-        }
-
         public static int NameToLayer(string layerName)
         {
             for (int i = 0; i < names.Length; i++)
                 if (names[i] != null && names[i] == layerName) return i;
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= names.Length || names[layer] == null) return "";
-            return names[layer];
         }
 
         public static int GetMask(params string[] layerNames)
