@@ -72,20 +72,13 @@ static partial class Scenes
 
         GameObject tutorialGo = Go("Tutorial", canvas);
         Tutorial tutorial = tutorialGo.AddComponent<Tutorial>();
-        string[] tutorialTexts =
-        {
-            "YOUR TURRET FIRES BY ITSELF AT THE WEAKEST CAR IN RANGE",
-            "HEALTH BELOW HALF: PICK UP A FIRST AID",
-            "YOU ARE BACK: A FEW SECONDS OF INVULNERABILITY",
-            "WELL DONE: UPGRADE YOUR CAR IN THE SHOP",
-            "TRY AGAIN: UPGRADES MAKE YOUR CAR STRONGER",
-        };
         tutorial.pages = new List<GameObject>();
-        for (int i = 0; i < tutorialTexts.Length; i++)
+        for (int i = 0; i < 5; i++)
         {
             int id = i;
             GameObject page = Go("TutorialPage" + i, tutorialGo.transform, false);
-            Text("txtTutorial" + i, page.transform, tutorialTexts[i]);
+            // Placeholder text: the pages' art is not part of the scripts.
+            Text("txtTutorial" + i, page.transform, "TUTORIAL PAGE " + i);
             Button("btnTutorialClose" + i, page.transform, () => tutorial.ClosePage(id));
             tutorial.pages.Add(page);
         }
