@@ -298,7 +298,10 @@ static partial class Scenes
         Button arrows = Button("btnArrows", root.transform);
         Button accelerometer = Button("btnAccelerometer", root.transform);
         Button wheel = Button("btnWheel", root.transform);
-        root.AddComponent<Animator>();
+        // Its clip "Open" ends by pausing the game (an animation event).
+        Animator animator = root.AddComponent<Animator>();
+        animator.Play("Open");
+        animator.AddEvent("Open", 0.5f, "TimeScale_0");
         PanelPopup popup = root.AddComponent<PanelPopup>();
         Wire(resume, popup, "Close");
         Wire(restart, popup, "Restart");

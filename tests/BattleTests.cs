@@ -229,7 +229,8 @@ public class BattleTests
         Assert.Equal(money + 22500, H.Data.money.Value);
     }
 
-    // Job 14: pause mutes the music, shows the controls (current one disabled, choice saved); resume, restart, menu, shop.
+    // Job 14: pause stops the round and mutes the music, shows the controls (current one disabled, choice saved);
+    // resume, restart, menu, shop.
     [Fact]
     public void Pause()
     {
@@ -237,7 +238,12 @@ public class BattleTests
         GameController gc = H.Arena();
         H.Race();
         AudioSource music = SoundMng.Instance.musicAudioSource;
+        System.Func<string> round = () => string.Join(" ", H.Shown().Where(l => l.StartsWith("txtTimer")))
+            + string.Join(" ", gc.bots.Append(gc.player).Select(c => c.curHp.Value));
         H.Click("btnPause");
+        string paused = round();
+        H.Step(3);
+        Assert.Equal(paused, round());
         Assert.True(music.mute);
         Assert.Contains("[btnArrows] disabled", H.Shown());
         Assert.Contains("[btnWheel]", H.Shown());
@@ -249,6 +255,8 @@ public class BattleTests
         H.Click("btnResume");
         Assert.DoesNotContain("txtPauseTitle: PAUSE", H.Shown());
         Assert.False(music.mute);
+        H.Step(2);
+        Assert.NotEqual(paused, round());
 
         H.Click("btnPause");
         H.Click("btnRestart");

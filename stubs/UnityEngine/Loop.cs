@@ -57,6 +57,7 @@ namespace UnityEngine
         static int pendingScene = -1;
         static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        internal static readonly List<Animator> animators = new List<Animator>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
 
@@ -105,6 +106,11 @@ namespace UnityEngine
             CallAll("Update");
             ResumeAll(Coroutine.Wait.Frame);
 
+            // 4b. animators play on scaled time and fire their clip events
+            animators.RemoveAll(a => a.m_destroyed);
+            foreach (Animator a in animators.ToArray())
+                if (a.m_enabled && !a.m_destroyed && IsLive(a.m_go)) a.Step(FrameDelta());
+
             // 5. LateUpdate, end of frame
             CallAll("LateUpdate");
             ResumeAll(Coroutine.Wait.EndOfFrame);
@@ -145,6 +151,7 @@ namespace UnityEngine
             sceneNames.Clear();
             sceneBuilders.Clear();
             behaviours.Clear();
+            animators.Clear();
             coroutines.Clear();
             destroyQueue.Clear();
             timeD = unscaledD = 0;
@@ -277,6 +284,7 @@ namespace UnityEngine
             c.m_go = go;
             go.m_components.Add(c);
             if (c is MonoBehaviour) behaviours.Add((MonoBehaviour)c);
+            if (c is Animator) animators.Add((Animator)c);
             return c;
         }
 

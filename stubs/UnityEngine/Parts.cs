@@ -155,9 +155,27 @@ namespace UnityEngine
     {
         /// <summary>Serialized, so Play on a prefab sets the state its clones start in (as a controller's default state would).</summary>
         [SerializeField] string state = "";
+        [SerializeField] List<ClipEvent> events;
+        float stateTime;
 
-        public void Play(string stateName) { state = stateName; }
+        [Serializable]
+        class ClipEvent { public string state; public float time; public string function; }
+
+        public void Play(string stateName) { state = stateName; stateTime = 0f; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(state); }
+
+        /// <summary>Stand-in only (the host's clip assets): the clip of stateName sends function to this GameObject at time seconds.</summary>
+        public void AddEvent(string stateName, float time, string function) { events.Add(new ClipEvent { state = stateName, time = time, function = function }); }
+
+        /// <summary>The current state plays on by deltaTime and fires the clip events it passes.</summary>
+        internal void Step(float deltaTime)
+        {
+            float from = stateTime;
+            stateTime += deltaTime;
+            foreach (ClipEvent e in events.ToArray())
+                if (e.state == state && e.time >= from && e.time < stateTime)
+                    gameObject.SendMessage(e.function, null, SendMessageOptions.RequireReceiver);
+        }
     }
 
     public sealed class Canvas : Behaviour { }
