@@ -80,10 +80,10 @@ public class Bar : MonoBehaviour
             for (int i = 0; i < childsBgs.Length; i++)
                 childsBgs[i] = backgrounds[i].transform.GetChild(0).GetComponent<Image>();
 
+            // initialized is set before Fill and MaxValue, so those setters run their loops here.
+            initialized = true;
             Fill = 0;
             MaxValue = childsBgs.Length;
-            // initialized is set after Fill and MaxValue, so those setters skip their loops here.
-            initialized = true;
         }
     }
 }

@@ -160,8 +160,7 @@ public class BotMove : MonoBehaviour
                     case TypeMove.MoveByBonusPoint:
                         if (car.target)
                             TypeBotMove = TypeMove.Atack;
-
-                        if (radius < 1.0f || car.onSight)
+                        else if (radius < 1.0f || car.onSight)
                         {
                             // A reached point is dropped so it is not picked again until the list
                             // empties and refills.

@@ -143,6 +143,7 @@ public class GameCar : MonoBehaviour
         turelController.ammoDamage = turelDamage;
         turelController.bulletSpeed = speedBullet;
         turelController.totalAmmo = totalBullets;
+        turelController.infiniteTotalAmmo = isInfiniteBullets;
         turelController.SetStartAmmo();
 
         missileController.magzineSize = missileCartridge;
@@ -398,11 +399,13 @@ public class GameCar : MonoBehaviour
             case TypeCar.Bot:
 
                 botMove.ClearNavigation();
+                botMove.SetSpeed(botSpeedDefault);
                 break;
 
             case TypeCar.Player:
 
                 missileController.aim.SetActive(false);
+                rccCarController.maxspeed = playerSpeedDefault;
 
                 var gc = Singleton<GameController>.Instance;
                 gc.rccCamera.SetCameraUp();
@@ -411,7 +414,8 @@ public class GameCar : MonoBehaviour
         }
 
         target = null;
-        // Deactivating the object stops its coroutines and triggers until the car is respawned.
+        // Deactivating the object stops its coroutines and triggers until the car is respawned, so
+        // the speed bonus, whose reset coroutine stops with it, is taken back above.
         this.gameObject.SetActive(false);
     }
 

@@ -79,7 +79,7 @@ public class LevelItem : MonoBehaviour
             transform.DOKill();
             transform.localScale = Vector3.one * 0.5f;
 
-            var seq = DOTween.Sequence();
+            var seq = DOTween.Sequence().SetTarget(transform);
 
             seq.AppendInterval(popupdelay)
                 .Append(this.transform.DOScale(1f, 0.6f).SetEase(Ease.OutBack));

@@ -49,11 +49,10 @@ public class LoadingManager : MonoBehaviour
     protected virtual void Start()
     {
 
-        // Nothing starts if the loading scene opens without a target, yet Update still reads bar.
+        // Nothing starts if the loading scene opens without a target; Update still moves bar.
+        bar = LoadingProgressBar.GetComponent<Image>();
         if (_sceneToLoad != string.Empty)
         {
-            bar = LoadingProgressBar.GetComponent<Image>();
-
             bar.fillAmount = 0;
 
             PersistentSingleton<SaverGameData>.Instance.FaderOn(false, fadeDuration, () => {

@@ -167,10 +167,10 @@ public class MissileController : MonoBehaviour
 		else
 		{
 			// When the ray hits nothing the laser is drawn at full range and the player can still
-			// fire at empty space.
+			// fire at empty space; a bot holds its shot.
 			if (showLaser)
 				lineRenderer.SetPosition(1, new Vector3(0, 0, range));
-			if (canFire)
+			if (canFire && owner.typeCar == GameCar.TypeCar.Player)
 				Fire();
 		}
 	}

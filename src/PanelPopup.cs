@@ -123,6 +123,10 @@ public class PanelPopup : MonoBehaviour
 			soundMng.UnMute();
 		}
 
+		// The background's texture and sprite were made for this popup and go with it.
+		Sprite sprite = background.GetComponent<Image>().sprite;
+		Destroy(sprite.texture);
+		Destroy(sprite);
 		Destroy(background);
 		Destroy(gameObject);
 	}

@@ -109,7 +109,7 @@ public class ShopItem : MonoBehaviour
 
             // With popupdelay 0.1, the item waits 0.1 s, then scales from 0.5 to 1 over 0.6 s with
             // an overshoot.
-            DOTween.Sequence()
+            DOTween.Sequence().SetTarget(transform)
                 .AppendInterval(popupdelay)
                 .Append(transform.DOScale(1f, 0.6f).SetEase(Ease.OutBack));
         }).AddTo(this);

@@ -32,7 +32,7 @@ public class ShopSkins : MonoBehaviour
         gameData = PersistentSingleton<SaverGameData>.Instance.gameData;
 
         // Both references are swapped whenever the current car changes, so every handler reads the
-        // live car's skins; the item list built below is sized only once, from the first car.
+        // live car's skins; OnEnable resizes the item list built below to that car's skins.
         currentSkin = gameData.cars[gameData.currentCar.Value].currentSkin;
         skinsData = gameData.cars[gameData.currentCar.Value].skins;
 
@@ -62,6 +62,15 @@ public class ShopSkins : MonoBehaviour
 
     void OnEnable() // OnSelected view
     {
+        // Cars can differ in their number of skins, so the list follows the current car's.
+        while (shopSkinsItems.Count < skinsData.Count)
+            shopSkinsItems.Add(Instantiate(shopSkinsItems[0].gameObject, shopItemsParent).GetComponent<ShopSkinsItem>());
+        while (shopSkinsItems.Count > skinsData.Count)
+        {
+            Destroy(shopSkinsItems[shopSkinsItems.Count - 1].gameObject);
+            shopSkinsItems.RemoveAt(shopSkinsItems.Count - 1);
+        }
+
         for (int i = 0; i < shopSkinsItems.Count; i++)
             shopSkinsItems[i].Apply(i, skinsData[i], 0.05f * i);
 

@@ -28,6 +28,9 @@ public class ShopSkinsItem : MonoBehaviour
     public enum ItemState { notBought, bought, selected }
 
     ItemState _state;
+    // Apply runs on every opening of the page; only the latest pop-in subscription is kept.
+    SerialDisposable popup = new SerialDisposable();
+
     public ItemState State
     {
         get
@@ -107,13 +110,13 @@ public class ShopSkinsItem : MonoBehaviour
         Apply(id, item);
 
         // Animate the opening
-        this.OnEnableAsObservable().StartWith(Unit.Default).Subscribe(_ =>
+        popup.Disposable = this.OnEnableAsObservable().StartWith(Unit.Default).Subscribe(_ =>
         {
             // Stops any running scale tween so repeated triggers never fight over localScale.
             transform.DOKill();
             transform.localScale = Vector3.one * 0.5f;
 
-            DG.Tweening.DOTween.Sequence()
+            DG.Tweening.DOTween.Sequence().SetTarget(transform)
                 .AppendInterval(popupdelay)
                 .Append(transform.DOScale(1, 0.6f).SetEase(DG.Tweening.Ease.OutBack));
         }).AddTo(this);

@@ -109,7 +109,7 @@ public class ShopWithItems : MonoBehaviour
     {
       navigateItem_image.transform.parent.transform.DOKill();
       navigateItem_image.transform.parent.transform.localScale = Vector3.one*0.5f;
-      DOTween.Sequence().
+      DOTween.Sequence().SetTarget(navigateItem_image.transform.parent.transform).
               AppendInterval(0.05f).
               Append(navigateItem_image.transform.parent.transform.DOScale(1, 0.3f).SetEase(Ease.OutBack));
     }).AddTo(this);
@@ -136,7 +136,7 @@ public class ShopWithItems : MonoBehaviour
     // the pop instead of stacking tweens.
     navigateItem_image.transform.parent.transform.DOKill();
     navigateItem_image.transform.parent.transform.localScale = Vector3.one*0.5f;
-    DOTween.Sequence().
+    DOTween.Sequence().SetTarget(navigateItem_image.transform.parent.transform).
             AppendInterval(0.05f).
             Append(navigateItem_image.transform.parent.transform.DOScale(1, 0.3f).SetEase(Ease.OutBack));
     

@@ -20,6 +20,7 @@ public class TurelController : MonoBehaviour
 
 	[Header("Ammo data")]
 	public int totalAmmo = 500;
+	public bool infiniteTotalAmmo;
 
 	[Header("Params Aiming Target")]
 	public float range = 8f;
@@ -64,9 +65,9 @@ public class TurelController : MonoBehaviour
 
 	public void SetStartAmmo()
 	{
-		// Loads one magazine from totalAmmo, or what is left of it. With magazine 30 and total 500
-		// this gives ammo 30, total 470.
+		// Loads one magazine from totalAmmo, or what is left of it; infinite ammo keeps totalAmmo
+		// unchanged. With magazine 30 and total 500 this gives ammo 30, total 470.
 		ammo = Mathf.Min(magzineSize, totalAmmo);
-		totalAmmo -= ammo;
+		totalAmmo = !infiniteTotalAmmo ? totalAmmo - ammo : totalAmmo;
 	}
 }

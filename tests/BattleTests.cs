@@ -28,6 +28,8 @@ public class BattleTests
         Assert.Equal(3, gc.bots.Select(b => b.name).Distinct().Count());
         Assert.All(gc.bots, b => Assert.Contains(b.name, new[] { "Viper", "Hawk", "Blaze", "Razor", "Storm" }));
         Assert.All(gc.bots, b => Assert.Equal("Skin3", Skin(b)));
+        // Turret ammo is asked for as infinite: loading a magazine leaves the reserve whole.
+        Assert.All(Cars(gc), c => Assert.Equal(500, c.turelController.totalAmmo));
 
         H.Step(1);
         Assert.False(gc.player.rccCarController.canControl);
@@ -167,6 +169,12 @@ public class BattleTests
         Assert.Equal(BotMove.TypeMove.MoveByBonusPoint, move.TypeBotMove);
         H.Step(0.5f);
         Assert.Equal(BotMove.TypeMove.Atack, move.TypeBotMove);
+
+        // Roaming with a target, on its point: the bot attacks and its navigation target stays on the car.
+        move.ClearNavigation();
+        bot.transform.position = nav.position;
+        H.Until(() => move.TypeBotMove == BotMove.TypeMove.Atack, 1);
+        Assert.Same(bot.target.transform, nav.parent);
 
         move.TypeBotMove = BotMove.TypeMove.Move_3BonusPoint;
         Assert.Equal(H.Get<float>(move, "defaultSpeed"), move.aiRig.AI.Motor.DefaultSpeed);

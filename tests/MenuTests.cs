@@ -194,6 +194,18 @@ public class MenuTests
         Assert.Equal(0, H.Data.cars[0].currentSkin.Value);
         Assert.Equal(300, H.Data.money.Value);
         Assert.Equal("Skin_white", Skin(0));
+
+        // A current car with fewer skins lists only its own, and one with more lists them all.
+        H.Data.cars[1].skins.RemoveAt(3);
+        H.Data.cars[1].isBought = true;
+        foreach (int car in new[] { 1, 0 })
+        {
+            H.Data.currentCar.Value = car;
+            H.Click("tabUpgrades");
+            H.Click("tabSkins");
+            Assert.Equal(H.Data.cars[car].skins.Count, Object.FindObjectsOfType<ShopSkinsItem>().Length);
+        }
+        Assert.Equal("RED", Object.FindObjectsOfType<ShopSkinsItem>()[3].titleTxt.text);
     }
 
     // Job 6: one item per location; a locked one is bought; an owned one loads its game scene through Loading.

@@ -283,6 +283,13 @@ namespace DG.Tweening
             return t;
         }
 
+        // The object that DOKill on it stops the tween by.
+        public static T SetTarget<T>(this T t, UnityEngine.Object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
             t.ease = ease;

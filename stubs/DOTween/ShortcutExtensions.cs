@@ -76,7 +76,8 @@ namespace DG.Tweening
         }
 
         // Stops, without their callbacks, the playing tweens made on this object (a transform's
-        // shortcuts are made on the transform). Tweens inside a sequence belong to the sequence.
+        // shortcuts are made on the transform). Tweens inside a sequence belong to the sequence,
+        // which is stopped by the target it was given.
         public static int DOKill(this Component target)
         {
             return DOTween.Kill(target);

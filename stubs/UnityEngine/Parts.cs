@@ -29,10 +29,11 @@ namespace UnityEngine
     public class Sprite : Object
     {
         internal Sprite() { }
+        public Texture2D texture { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite();
+            return new Sprite { texture = texture };
         }
     }
 
