@@ -68,6 +68,7 @@ public class TurelController : MonoBehaviour
 		// Loads one magazine from totalAmmo, or what is left of it; infinite ammo keeps totalAmmo
 		// unchanged. With magazine 30 and total 500 this gives ammo 30, total 470.
 		ammo = Mathf.Min(magzineSize, totalAmmo);
-		totalAmmo = !infiniteTotalAmmo ? totalAmmo - ammo : totalAmmo;
+		if (!infiniteTotalAmmo)
+			totalAmmo -= ammo;
 	}
 }
