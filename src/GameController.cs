@@ -276,7 +276,7 @@ public class GameController : Singleton<GameController> {
             .Interval(TimeSpan.FromSeconds(fadeDuration))
             .Take(1)
             .Subscribe(_ => {
-                СanMove(false);
+                CanMove(false);
                 tutorial.ShowPage(0);
 
                 countdown.SetActive(true);
@@ -325,7 +325,7 @@ public class GameController : Singleton<GameController> {
             .AddTo(this);
     }
 
-    private void СanMove(bool isCan) {
+    private void CanMove(bool isCan) {
         //Разморозка машин игроков
         player.rccCarController.canControl = isCan;
         player.turelController.enabled = isCan;
@@ -353,7 +353,7 @@ public class GameController : Singleton<GameController> {
             .AddTo(this);
 
         // Controls are unlocked at once; only the countdown image fades out.
-        СanMove(true);
+        CanMove(true);
 
         battleStatistics.RoundStart();
     }
@@ -367,7 +367,7 @@ public class GameController : Singleton<GameController> {
             saverGameData.gameData.money.Value += battleStatistics.playerOnEndRace.battleReward;
         }
 
-        СanMove(false);
+        CanMove(false);
         OpenPopup(popupEndRace);
 
 
@@ -426,7 +426,7 @@ public class GameController : Singleton<GameController> {
     /// </summary>
     private void LoadScene(string idScene) {
         roundFinished.Value = true;
-        СanMove(false);
+        CanMove(false);
         Destroy(tutorial.gameObject);
         disposables.Dispose();
 
