@@ -88,33 +88,33 @@ public class BattleStatistics : MonoBehaviour
         cars = cars.OrderByDescending(x => x.totally).ThenByDescending(x => x.destroyed)
             .ThenByDescending(x => x.assistance).ToList();
         // A Player car must be in cars for the fields below to be filled.
-        var playerOnEndRace = (from x in cars.Enumerated()
+        var player = (from x in cars.Enumerated()
             where x.item.typeCar == GameCar.TypeCar.Player
             select x).FirstOrDefault();
-        this.playerOnEndRace.name = playerOnEndRace.item.gameObject.name;
-        this.playerOnEndRace.destroyed = playerOnEndRace.item.destroyed;
-        this.playerOnEndRace.assistance = playerOnEndRace.item.assistance;
-        this.playerOnEndRace.totally = playerOnEndRace.item.totally;
+        this.playerOnEndRace.name = player.item.gameObject.name;
+        this.playerOnEndRace.destroyed = player.item.destroyed;
+        this.playerOnEndRace.assistance = player.item.assistance;
+        this.playerOnEndRace.totally = player.item.totally;
         // Place is zero-based: 0 is first.
-        this.playerOnEndRace.place = playerOnEndRace.index;
-        int m_BattleTimeReward = playerOnEndRace.item.totally *
+        this.playerOnEndRace.place = player.index;
+        int baseReward = player.item.totally *
                                (!gameController.isDebug ? PersistentSingleton<SaverGameData>.Instance.calculateReward : 25);
 
         // Base reward is points × calculateReward (25 in debug). First place gets 3×, second 2.5×,
         // third 2.25×, others 1×. Example: a base of 100 gives 300, 250, 225 or 100.
-        switch (playerOnEndRace.index)
+        switch (player.index)
         {
             case 0:
-                this.playerOnEndRace.battleReward = m_BattleTimeReward + m_BattleTimeReward * 2;
+                this.playerOnEndRace.battleReward = baseReward + baseReward * 2;
                 break;
             case 1:
-                this.playerOnEndRace.battleReward = m_BattleTimeReward + Mathf.RoundToInt(m_BattleTimeReward * 1.5f);
+                this.playerOnEndRace.battleReward = baseReward + Mathf.RoundToInt(baseReward * 1.5f);
                 break;
             case 2:
-                this.playerOnEndRace.battleReward = m_BattleTimeReward + Mathf.RoundToInt(m_BattleTimeReward * 1.25f);
+                this.playerOnEndRace.battleReward = baseReward + Mathf.RoundToInt(baseReward * 1.25f);
                 break;
             default:
-                this.playerOnEndRace.battleReward = m_BattleTimeReward;
+                this.playerOnEndRace.battleReward = baseReward;
                 break;
         }
         gameController.EndRace();

@@ -126,11 +126,11 @@ public class BotMove : MonoBehaviour
     void InitBotMove()
     {
         //add robot rig
-        var boot = (from x in gameController.bots.Enumerated() where x.item == car select x).FirstOrDefault();
+        var bot = (from x in gameController.bots.Enumerated() where x.item == car select x).FirstOrDefault();
 
         // The rig is chosen by this car's index in gameController.bots, so aiRigs needs at least
         // as many entries as there are bots.
-        aiRig = Instantiate(aiRigs[boot.index], gameObject.transform).GetComponent<AIRig>();
+        aiRig = Instantiate(aiRigs[bot.index], gameObject.transform).GetComponent<AIRig>();
         aiRig.transform.localPosition = Vector3.zero;
         aiRig.transform.localRotation = Quaternion.identity;
 
@@ -139,7 +139,7 @@ public class BotMove : MonoBehaviour
         // Kept so the attack mass boost can be undone.
         rememberMass = car.rgdBody.mass;
         aiRig.AI.Motor.Allow3DMovement = true;
-        var navTarget = new GameObject("target_bot_" + boot.index);
+        var navTarget = new GameObject("target_bot_" + bot.index);
         navigationTarget = navTarget.AddComponent<NavigationTargetRig>();
 
         TypeBotMove = TypeMove.MoveByBonusPoint;

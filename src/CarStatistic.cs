@@ -40,9 +40,9 @@ public class CarStatistic : MonoBehaviour
     /// </summary>
     public void SetAttacker(float _timeAtack, GameCar _attacker)   // New atack in 5 seconds
     {
-        var newAttack = listAttack.Where(x => x.attacker == _attacker).FirstOrDefault();
-        if (newAttack != null)
-            newAttack.timeAtack = _timeAtack;
+        var previousAttack = listAttack.Where(x => x.attacker == _attacker).FirstOrDefault();
+        if (previousAttack != null)
+            previousAttack.timeAtack = _timeAtack;
         else
             listAttack.Add(new TimeAtacker(_timeAtack, _attacker));
 

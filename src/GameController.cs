@@ -399,16 +399,16 @@ public class GameController : Singleton<GameController> {
     }
 
     private void OpenPopup(GameObject go) {
-        var PopupHelp = Instantiate(go);
-        PopupHelp.SetActive(true);
-        PopupHelp.transform.localScale = Vector3.zero;
-        PopupHelp.transform.SetParent(!isDebug ? PersistentSingleton<SaverGameData>.Instance.Canvas.transform : GameObject.Find("CanvasUI").GetComponent<Canvas>().transform, false);
-        PopupHelp.transform.SetAsLastSibling();
+        var popup = Instantiate(go);
+        popup.SetActive(true);
+        popup.transform.localScale = Vector3.zero;
+        popup.transform.SetParent(!isDebug ? PersistentSingleton<SaverGameData>.Instance.Canvas.transform : GameObject.Find("CanvasUI").GetComponent<Canvas>().transform, false);
+        popup.transform.SetAsLastSibling();
         // The popup is moved to last and then one place back (two outside debug), so the top
         // sibling, or two of them on the persistent canvas, stay drawn above it.
-        PopupHelp.transform.SetSiblingIndex(!isDebug ? PopupHelp.transform.GetSiblingIndex() - 2 : PopupHelp.transform.GetSiblingIndex() - 1);
+        popup.transform.SetSiblingIndex(!isDebug ? popup.transform.GetSiblingIndex() - 2 : popup.transform.GetSiblingIndex() - 1);
 
-        PopupHelp.GetComponent<PanelPopup>().Open();
+        popup.GetComponent<PanelPopup>().Open();
     }
 
     public void LoadMenu(bool goInShop = false) {

@@ -57,9 +57,9 @@ public class MissileBullet : MonoBehaviour
 		if (isDamage)
 			return;		
 
-		var carSelect = collision.gameObject.GetComponentInParent<GameCar>();
-		if (carSelect)
-			carSelect.ApplyDamage(damage, owner);
+		var car = collision.gameObject.GetComponentInParent<GameCar>();
+		if (car)
+			car.ApplyDamage(damage, owner);
 
 		// The hit effect spawns at the first contact point of this collision.
 		var particlesBoom = MarchingBytes.EasyObjectPool.instance.GetObjectFromPool(poolNameHit, collision.contacts[0].point, Quaternion.identity);

@@ -137,12 +137,12 @@ public class MissileController : MonoBehaviour
 			// ray hits its target and it is not fleeing.
 			if (owner.typeCar == GameCar.TypeCar.Player)
 			{
-				var champion = hit.collider.gameObject.GetComponentInParent<GameCar>();
-				if (champion && champion != owner)
+				var car = hit.collider.gameObject.GetComponentInParent<GameCar>();
+				if (car && car != owner)
 				{
 					// A screen point with negative z is behind the camera, so the marker is not
 					// moved there.
-					var pos = Camera.main.WorldToScreenPoint(champion.detector.transform.position);
+					var pos = Camera.main.WorldToScreenPoint(car.detector.transform.position);
 					if (pos.z >= 0)
                     {
 						aim.SetActive(true);

@@ -29,7 +29,7 @@ public class ShopSkinsItem : MonoBehaviour
 
     ItemState _state;
     // Apply runs on every opening of the page; only the latest pop-in subscription is kept.
-    SerialDisposable popup = new SerialDisposable();
+    SerialDisposable popupSubscription = new SerialDisposable();
 
     public ItemState State
     {
@@ -110,7 +110,7 @@ public class ShopSkinsItem : MonoBehaviour
         Apply(id, item);
 
         // Animate the opening
-        popup.Disposable = this.OnEnableAsObservable().StartWith(Unit.Default).Subscribe(_ =>
+        popupSubscription.Disposable = this.OnEnableAsObservable().StartWith(Unit.Default).Subscribe(_ =>
         {
             // Stops any running scale tween so repeated triggers never fight over localScale.
             transform.DOKill();

@@ -21,8 +21,8 @@ public class TurelBullet : MonoBehaviour
     if (isDamage) return;
     // GetComponentInParent lets a hit on any child collider damage the car. Other objects just end
     // the bullet.
-    var snakeBone = collision.gameObject.GetComponentInParent<GameCar>();
-    if (snakeBone) snakeBone.ApplyDamage(damage, owner);
+    var car = collision.gameObject.GetComponentInParent<GameCar>();
+    if (car) car.ApplyDamage(damage, owner);
     // About half of all hits spawn an effect. It is parented to the hit object so it moves with
     // it.
     if (UnityEngine.Random.value <= 0.5f)
