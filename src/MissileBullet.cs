@@ -62,7 +62,7 @@ public class MissileBullet : MonoBehaviour
 			car.ApplyDamage(damage, owner);
 
 		// The hit effect spawns at the first contact point of this collision.
-		var particlesBoom = MarchingBytes.EasyObjectPool.instance.GetObjectFromPool(poolNameHit, collision.contacts[0].point, Quaternion.identity);
+		MarchingBytes.EasyObjectPool.instance.GetObjectFromPool(poolNameHit, collision.contacts[0].point, Quaternion.identity);
 
 		if (!soundMng)
 			soundMng = SoundMng.Instance;

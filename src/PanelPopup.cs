@@ -143,13 +143,11 @@ public class PanelPopup : MonoBehaviour
 		Sprite sprite = Sprite.Create(texture, rect, new Vector2(0.5f, 0.5f), 1f);
 		image.material.mainTexture = texture;
 		image.sprite = sprite;
-		Color color = image.color;
-		image.color = color;
 		image.canvasRenderer.SetAlpha(0f);
 		// Fades in over 0.4 s ignoring time scale, so it still animates while the game is paused.
 		image.CrossFadeAlpha(1f, 0.4f, true);
 		Canvas canvas = idScene > 2 && gameController && gameController.isDebug ? GameObject.Find("CanvasUI").GetComponent<Canvas>() : PersistentSingleton<SaverGameData>.Instance.Canvas;
-		background.transform.localScale = new Vector3(1f, 1f, 1f);
+		background.transform.localScale = Vector3.one;
 		background.GetComponent<RectTransform>().sizeDelta = canvas.GetComponent<RectTransform>().sizeDelta;
 		background.transform.SetParent(canvas.transform, false);
 		// Placed at the popup's own sibling index so it draws just behind the popup.

@@ -35,7 +35,7 @@ public class StartScreen : MonoBehaviour
     {
       GBNHZinit.AddOnLoadListener(OnAdsLoaded);
       loading                       = Instantiate(loadingIndicator);
-      loading.transform.localScale  = new Vector3(1.0f, 1.0f, 1.0f);
+      loading.transform.localScale  = Vector3.one;
       loading.transform.SetParent(SaverGameData.Instance.Fader.transform, false);
       loading.transform.SetSiblingIndex(transform.GetSiblingIndex());
     }
