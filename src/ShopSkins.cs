@@ -95,7 +95,7 @@ public class ShopSkins : MonoBehaviour
     {
         var sceneMenu = Singleton<SceneMenuManager>.Instance;
 
-        var btnSprite = navigateItem_button.GetComponent<Image>();
+        var btnImage = navigateItem_button.GetComponent<Image>();
 
         navigateItem_nameText.text = "SKIN: " + skinsData[id].name.ToUpper(); // name
         navigateItem_icoCoinImage.SetActive(!skinsData[id].isBought); // price image if it's not bought
@@ -103,7 +103,7 @@ public class ShopSkins : MonoBehaviour
         navigateItem_priceTxt.text = skinsData[id].price + ""; // price
         navigateItem_selectTxt.gameObject.SetActive(skinsData[id].isBought); // select text if it's bought
         navigateItem_selectTxt.text = currentSkin.Value != id ? "SELECT" : "SELECTED"; // select or selected
-        btnSprite.sprite = !skinsData[id].isBought ? navigateItem_buttonSpriteNotSelect : navigateItem_buttonSpriteSelect; // select color if uses else use paint color
+        btnImage.sprite = !skinsData[id].isBought ? navigateItem_buttonSpriteNotSelect : navigateItem_buttonSpriteSelect; // select color if uses else use paint color
         navigateItem_button.interactable = currentSkin.Value != id; // Button if it's not current skin
         // Buying or selecting is only offered while the previewed car is the one being played,
         // since the skin data belongs to the current car.
