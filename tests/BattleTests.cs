@@ -1,4 +1,4 @@
-// Jobs 9 to 17: the battle, entered from the menu as a user does (or built alone in debug).
+// The battle, entered from the menu as a user does (or built alone in debug).
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -14,7 +14,7 @@ public class BattleTests
 
     static bool Smoke(GameCar car) { return car.transform.Find("SmokeDamage").gameObject.activeSelf; }
 
-    // Job 9: the arena, the player's car and skin, named bots, the health slider, countdown 3 2 1 START then unfrozen, music.
+    // The arena, the player's car and skin, named bots, the health slider, countdown 3 2 1 START then unfrozen, music.
     [Fact]
     public void BattleSetUp()
     {
@@ -55,7 +55,7 @@ public class BattleTests
         Assert.Equal(0.5f, GameObject.Find("HealthBar").GetComponent<Slider>().value, 2);
     }
 
-    // Job 10: turrets shoot the weakest car in range; kill +2, assist +1; respawn after 5 s, invulnerable; smoke; missile button.
+    // Turrets shoot the weakest car in range; kill +2, assist +1; respawn after 5 s, invulnerable; smoke; missile button.
     [Fact]
     public void Combat()
     {
@@ -99,7 +99,7 @@ public class BattleTests
         Assert.True(Time.time - died >= 8);
     }
 
-    // Job 11: pickups on free bonus points by the config's odds: speed for a while, first aid, missile, special missile.
+    // Pickups on free bonus points by the config's odds: speed for a while, first aid, missile, special missile.
     [Fact]
     public void Bonuses()
     {
@@ -141,7 +141,7 @@ public class BattleTests
         Assert.DoesNotContain(cars, c => fast(c));
     }
 
-    // Job 12: bots attack, flee, roam and run three points, setting the AI motor and moving the navigation target.
+    // Bots attack, flee, roam and run three points, setting the AI motor and moving the navigation target.
     [Fact]
     public void Bots()
     {
@@ -191,7 +191,7 @@ public class BattleTests
         Assert.True(move.aiRig.enabled);
     }
 
-    // Job 13: the timer counts down; at 0 or on the cheat button the cars are ranked, the reward paid and the popup shown.
+    // The timer counts down; at 0 or on the cheat button the cars are ranked, the reward paid and the popup shown.
     [Fact]
     public void RoundEnd()
     {
@@ -237,7 +237,7 @@ public class BattleTests
         Assert.Equal(money + 22500, H.Data.money.Value);
     }
 
-    // Job 14: pause stops the round and mutes the music, shows the controls (current one disabled, choice saved);
+    // Pause stops the round and mutes the music, shows the controls (current one disabled, choice saved);
     // resume, restart, menu, shop.
     [Fact]
     public void Pause()
@@ -288,7 +288,7 @@ public class BattleTests
         Assert.DoesNotContain("[btnPlay]", H.Shown());
     }
 
-    // Job 15: tutorial pages 0 to 4 each show once across runs, when GameController asks.
+    // Tutorial pages 0 to 4 each show once across runs, when GameController asks.
     [Fact]
     public void Tutorial()
     {
@@ -324,7 +324,7 @@ public class BattleTests
         Assert.Contains("\"showTutorial\":[false,false,false,false,false]", File.ReadAllText(Path.Combine(H.Dir, "gameData.json")));
     }
 
-    // Job 16: click, buy, boom and end-race sounds and each scene's music go through SoundMng to the audio sources.
+    // Click, buy, boom and end-race sounds and each scene's music go through SoundMng to the audio sources.
     [Fact]
     public void Sound()
     {
@@ -354,7 +354,7 @@ public class BattleTests
         Assert.True(played("EndRace"));
     }
 
-    // Job 17: debug builds the battle alone: the test car, no save, default tuning; it runs to its end popup.
+    // Debug builds the battle alone: the test car, no save, default tuning; it runs to its end popup.
     [Fact]
     public void DebugBattle()
     {

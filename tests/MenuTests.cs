@@ -1,4 +1,4 @@
-// Jobs 1 to 8: the start, the menu and its shops, driven through the host's scenes as a user would.
+// The start, the menu and its shops, driven through the host's scenes as a user would.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -13,7 +13,7 @@ public class MenuTests
         return SceneMenuManager.Instance.visualCars[car].GetComponentInChildren<Renderer>().sharedMaterials[0].name;
     }
 
-    // Job 1: the first start writes the save from the config, Loading fills its bar, the Menu opens; the next start loads it.
+    // The first start writes the save from the config, Loading fills its bar, the Menu opens; the next start loads it.
     [Fact]
     public void StartAndSave()
     {
@@ -49,7 +49,7 @@ public class MenuTests
         Assert.Equal(321, H.Data.money.Value);
     }
 
-    // Job 2: the current car and skin, the balance, panel switches, popups over a dimmed background, Exit quits.
+    // The current car and skin, the balance, panel switches, popups over a dimmed background, Exit quits.
     [Fact]
     public void Menu()
     {
@@ -89,7 +89,7 @@ public class MenuTests
         Assert.True(EngineLoop.QuitRequested);
     }
 
-    // Job 3: the car shop browses with wrap-around, buys, selects, and shows the selected car again on leaving.
+    // The car shop browses with wrap-around, buys, selects, and shows the selected car again on leaving.
     [Fact]
     public void CarShop()
     {
@@ -125,7 +125,7 @@ public class MenuTests
         Assert.False(SceneMenuManager.Instance.visualCars[1].gameObject.activeSelf);
     }
 
-    // Job 4: upgrade rows show level of maxLvl, buying takes upgradesPrice[level], no button at max or on another car; missiles.
+    // Upgrade rows show level of maxLvl, buying takes upgradesPrice[level], no button at max or on another car; missiles.
     [Fact]
     public void Upgrades()
     {
@@ -161,7 +161,7 @@ public class MenuTests
         Assert.Equal(8, bar.MaxValue);
     }
 
-    // Job 5: one item per skin tinted by name; a click previews it; buy or select; leaving restores the equipped skin.
+    // One item per skin tinted by name; a click previews it; buy or select; leaving restores the equipped skin.
     [Fact]
     public void Skins()
     {
@@ -208,7 +208,7 @@ public class MenuTests
         Assert.Equal("RED", Object.FindObjectsOfType<ShopSkinsItem>()[3].titleTxt.text);
     }
 
-    // Job 6: one item per location; a locked one is bought; an owned one loads its game scene through Loading.
+    // One item per location; a locked one is bought; an owned one loads its game scene through Loading.
     [Fact]
     public void Levels()
     {
@@ -233,7 +233,7 @@ public class MenuTests
         Assert.NotNull(GameObject.Find("Arena_1(Clone)"));
     }
 
-    // Job 7: the item shop lists the cars with sprites; navigate, buy, select; onSelectItem fires with the index.
+    // The item shop lists the cars with sprites; navigate, buy, select; onSelectItem fires with the index.
     [Fact]
     public void ItemShop()
     {
@@ -265,7 +265,7 @@ public class MenuTests
         Assert.Equal(ShopItem.ItemState.bought, items[1].State);
     }
 
-    // Job 8: tabs switch their pages and mark the chosen tab; the shop sends "Shop" and "Close Shop".
+    // Tabs switch their pages and mark the chosen tab; the shop sends "Shop" and "Close Shop".
     [Fact]
     public void Tabs()
     {

@@ -1,4 +1,4 @@
-// The rules the jobs rest on, related cases grouped; and job 18's public calls.
+// The rules the game rests on, related cases grouped; and the public calls of the config, shop balance, health, particle pool and index helpers.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -368,7 +368,7 @@ public class RuleTests
         Assert.Equal(49, H.Data.money.Value);
     }
 
-    // Job 18: LANRIDORGameConfig.Get, items balance, Health.ApplyDamage, ParticleSystemPool, IEnumerableExtension.
+    // LANRIDORGameConfig.Get, items balance, Health.ApplyDamage, ParticleSystemPool, IEnumerableExtension.
     [Fact]
     public void PublicCalls()
     {
