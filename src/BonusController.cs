@@ -60,7 +60,7 @@ public class BonusController : MonoBehaviour
 
         // The first roll is immediate, then one every delayGenerate seconds. A tick is skipped
         // when every point is taken.
-        disposable = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(delayGenerate))
+        disposable = Observable.Timer(TimeSpan.Zero, TimeSpan.FromSeconds(delayGenerate))
             .TakeWhile(_ => !gameController.roundFinished.Value)
             .Where(_ => freePoints.Count > 0)
             .Subscribe(_ => GenerateBonuses())
