@@ -27,15 +27,7 @@ static partial class Scenes
         cameraGo.AddComponent<Camera>();
         cameraGo.AddComponent<RCC_Camera>();
 
-        GameObject sound = Go("SoundMng");
-        SoundMng soundMng = sound.AddComponent<SoundMng>();
-        soundMng.soundAudioSource = Go("Sound", sound.transform).AddComponent<AudioSource>();
-        soundMng.musicAudioSource = Go("Music", sound.transform).AddComponent<AudioSource>();
-        Set(soundMng, "soundClick", Clip("Click"));
-        Set(soundMng, "soundBuy", Clip("Buy"));
-        Set(soundMng, "soundBoom", Clip("Boom"));
-        Set(soundMng, "soundEndRace", Clip("EndRace"));
-        Set(soundMng, "musicTheme", new[] { Clip("MusicMenu") }.Concat(locations.Select((l, i) => Clip("MusicArena" + i))));
+        Sound(locations.Count);
 
         // The HUD comes before the controller so it can be handed to it.
         GameObject canvasGo = Go("CanvasUI");

@@ -16,6 +16,20 @@ static partial class Scenes
         return JsonUtility.FromJson<SaverGameData.ConfigLocations>(json).names.Count;
     }
 
+    // The sound manager as the menu and game scenes hold it: the four sounds, the menu's music and each arena's.
+    static void Sound(int locations)
+    {
+        GameObject sound = Go("SoundMng");
+        SoundMng soundMng = sound.AddComponent<SoundMng>();
+        soundMng.soundAudioSource = Go("Sound", sound.transform).AddComponent<AudioSource>();
+        soundMng.musicAudioSource = Go("Music", sound.transform).AddComponent<AudioSource>();
+        Set(soundMng, "soundClick", Clip("Click"));
+        Set(soundMng, "soundBuy", Clip("Buy"));
+        Set(soundMng, "soundBoom", Clip("Boom"));
+        Set(soundMng, "soundEndRace", Clip("EndRace"));
+        Set(soundMng, "musicTheme", new[] { Clip("MusicMenu") }.Concat(Enumerable.Range(0, locations).Select(i => Clip("MusicArena" + i))));
+    }
+
     public static void Start()
     {
         GameObject canvas = Go("Canvas");
@@ -58,15 +72,7 @@ static partial class Scenes
         menu.popupLicense = Popup("License", "LICENSE", false);
         menu.popupExit = Popup("Exit", "EXIT THE GAME?", true);
 
-        GameObject sound = Go("SoundMng");
-        SoundMng soundMng = sound.AddComponent<SoundMng>();
-        soundMng.soundAudioSource = Go("Sound", sound.transform).AddComponent<AudioSource>();
-        soundMng.musicAudioSource = Go("Music", sound.transform).AddComponent<AudioSource>();
-        Set(soundMng, "soundClick", Clip("Click"));
-        Set(soundMng, "soundBuy", Clip("Buy"));
-        Set(soundMng, "soundBoom", Clip("Boom"));
-        Set(soundMng, "soundEndRace", Clip("EndRace"));
-        Set(soundMng, "musicTheme", new[] { Clip("MusicMenu") }.Concat(data.locations.Select((l, i) => Clip("MusicArena" + i))));
+        Sound(data.locations.Count);
 
         GameObject canvas = Go("Canvas");
         canvas.AddComponent<Canvas>();
